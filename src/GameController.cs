@@ -153,6 +153,7 @@ public class GameController : MonoBehaviour {
 	
 	Array boxTempArray;
 	Array pacTempArray;
+	Array commentaryTempArray;
 	
 	int commentaryIndex = 0;
 	bool homerun = false;
@@ -868,7 +869,7 @@ public class GameController : MonoBehaviour {
 		uploadMessage = "Authorizing...";
 		StartCoroutine(StartAuthTimer());
 		
-		yield return youtubeUploader.StartCoroutine(youtubeUploader.Authorize(EscapeURL(username), EscapeURL(password)));
+		yield return youtubeUploader.StartCoroutine(youtubeUploader.Authorize(username, password));
 		
 		if(youtubeUploader.authCode == null)
 		{
@@ -1043,6 +1044,7 @@ public class GameController : MonoBehaviour {
 	
 		boxTempArray = new Array();
 		pacTempArray = new Array();
+		commentaryTempArray = new Array();
 		
 		commentaryIndex = 0;
 		homerun = false;
@@ -1068,8 +1070,8 @@ public class GameController : MonoBehaviour {
 			bool pushToArray = true;
 			while(!bBreak)
 			{
-				// The line is re-split on every pass of the while loop; record types that do not
-				// set bBreak rely on the default branch to end the loop.
+				// A record type that does not set bBreak belongs to the group that the next line
+				// closes, so the loop moves on to the next line, stopping at the last one.
 				string[] splitByNum = splitPAC[i].Split('#');
 				
 				int iTemp = -1;
@@ -1081,12 +1083,12 @@ public class GameController : MonoBehaviour {
 				string sTemp;
 				switch(iTemp)
 				{
-					// Type 11 is the game heading, so teamAName comes from the same field that
-					// held the record type, and the heading is built from fields 0 to 2.
+					// Type 11 is the game heading: the title is field 0, team A field 2 and team B
+					// field 3, and the heading reads "title A v B".
 					case 11:
-						teamBName = splitByNum[2];
-						teamAName = splitByNum[1];
-						gameHeading = splitByNum[0] + " " + splitByNum[1] + " v " + splitByNum[2];
+						teamBName = splitByNum[3];
+						teamAName = splitByNum[2];
+						gameHeading = splitByNum[0] + " " + splitByNum[2] + " v " + splitByNum[3];
 						break;
 						
 					case 12:
@@ -1099,7 +1101,7 @@ public class GameController : MonoBehaviour {
 						// fields 4 to 11.
 						for(int j=4;j<=splitByNum.Length-5;j++)
 						{
-							scoreArray.Add((splitByNum[j]));
+							scoreArray.Add(int.Parse(splitByNum[j]));
 						}
 						
 						if(splitByNum[2]=="Top")
@@ -1404,6 +1406,11 @@ public class GameController : MonoBehaviour {
 						bBreak=true;
 						break;
 				}
+				if(!bBreak)
+				{
+					if(i < splitPAC.Length-1) i++;
+					else bBreak = true;
+				}
 			}
 			
 			// Score, out and pitcher-change lines clear pushToArray, so they only update the
@@ -1411,12 +1418,23 @@ public class GameController : MonoBehaviour {
 			if(pushToArray)
 			{
 				PushPac(false);
+				
+				// The text, runner flags and move codes belong to the pushed play alone.
+				text = string.Empty;
+				runnerOnFirstBase = false;
+				runnerOnSecondBase = false;
+				runnerOnThirdBase = false;
+				homeBaseMoveTo = -1;
+				firstBaseMoveTo = -1;
+				secondBaseMoveTo = -1;
+				thirdBaseMoveTo = -1;
 			}
 		}
 		
 		// Converts the gathered events into gameEvents; before this runs, playback has no events
 		// to index.
 		PushPac(true);
+		state = State.Game;
 		yield break;
 	}
 	
@@ -1439,6 +1457,7 @@ public class GameController : MonoBehaviour {
 		if(finish)
 		{
 			gameEvents = (GameEvent[])pacTempArray.ToBuiltin(typeof(GameEvent));
+			commentaryText = (CommentaryText[])commentaryTempArray.ToBuiltin(typeof(CommentaryText));
 			return;
 		}
 		
@@ -1471,7 +1490,18 @@ public class GameController : MonoBehaviour {
 		ge.firstBaseMoveTo = firstBaseMoveTo;
 		ge.secondBaseMoveTo = secondBaseMoveTo;
 		ge.thirdBaseMoveTo = thirdBaseMoveTo;
-		ge.commentaryIndex = commentaryIndex;
+		// An event with text adds a commentary entry, and each event points at the newest one.
+		if(text.Length > 0)
+		{
+			string runners = ((firstBasePlayerName.Length > 0 ? "1B: " + firstBasePlayerName + "  " : string.Empty) + (secondBasePlayerName.Length > 0 ? "2B: " + secondBasePlayerName + "  " : string.Empty) + (thirdBasePlayerName.Length > 0 ? "3B: " + thirdBasePlayerName : string.Empty)).Trim();
+			if(playersName.Length > 0)
+			{
+				commentaryTempArray.Add(new CommentaryText(inning.ToString(), playersName, diceRoll, text, runners, style, "CommentarySubheading"));
+			} else {
+				commentaryTempArray.Add(new CommentaryText(text, style, "CommentarySubheading"));
+			}
+		}
+		ge.commentaryIndex = commentaryTempArray.length - 1;
 		ge.homerun = homerun;
 		
 		// Base names are carried over from the previous event's MoveTo codes: -1 stays put, 0 and
