@@ -50,11 +50,15 @@ public sealed class Harness : IDisposable {
 		for (int i = 0; i < seconds * 30; i++) Engine.Frame(1f / 30);
 	}
 
-	public void Until (Func<bool> done) {
+	/// <summary>
+	/// Runs frames until done; in real time where game time must keep pace with a server.
+	/// </summary>
+	public void Until (Func<bool> done, bool realTime = false) {
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!done()) {
 			Assert.True(clock.Elapsed.TotalSeconds < 120, "timed out\n" + string.Join("\n", Engine.Controls));
 			Engine.Frame(1f / 30);
+			if (realTime) Thread.Sleep(33);
 		}
 	}
 

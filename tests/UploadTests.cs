@@ -37,7 +37,7 @@ public class UploadTests {
 			byte[] video = new byte[40000];
 			new Random(7).NextBytes(video);
 			YouTubeServer server = Upload(h, "fan@example.com", "secret", video);
-			h.Until(() => Message(h) != "Authorizing..." && Message(h) != "Uploading...");
+			h.Until(() => Message(h) != "Authorizing..." && Message(h) != "Uploading...", true);
 			server.Stop();
 			Assert.Equal("Upload complete", Message(h));
 			Assert.Equal("fan", Harness.Find<YouTubeUploader>().youtubeUser);
@@ -53,7 +53,7 @@ public class UploadTests {
 	public void A_wrong_password_fails_with_the_services_answer () {
 		using (Harness h = new Harness()) {
 			YouTubeServer server = Upload(h, "fan@example.com", "guess", new byte[10]);
-			h.Until(() => Message(h) != "Authorizing...");
+			h.Until(() => Message(h) != "Authorizing...", true);
 			server.Stop();
 			Assert.Equal("Authorization failed\\nCheck gmail address and/or password\\nError=BadAuthentication\\n", Message(h));
 		}
