@@ -27,7 +27,7 @@ namespace UnityEngine {
 
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 
-		public Vector3 normalized {
+		internal Vector3 normalized {
 			get {
 				float m = (float)Math.Sqrt(x * x + y * y + z * z);
 				return m > 0 ? this * (1 / m) : this;
@@ -42,10 +42,6 @@ namespace UnityEngine {
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) {
 			t = Mathf.Clamp(t, 0f, 1f);
 			return a + (b - a) * t;
-		}
-
-		public override string ToString () {
-			return string.Format("({0:0.0}, {1:0.0}, {2:0.0})", x, y, z);
 		}
 	}
 

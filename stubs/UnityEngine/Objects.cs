@@ -37,7 +37,7 @@ namespace UnityEngine {
 		}
 
 		public bool activeSelf { get { return self; } }
-		public bool activeInHierarchy { get { return self && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+		internal bool activeInHierarchy { get { return self && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		public bool active { get { return activeInHierarchy; } }
 
 		/// <summary>

@@ -152,7 +152,7 @@ namespace UnityEngine {
 		Task task;
 
 		public string error { get; private set; }
-		public bool isDone { get { return task == null || task.IsCompleted; } }
+		internal bool isDone { get { return task == null || task.IsCompleted; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
 		public WWW (string url) : this(url, null, null) {
