@@ -19,6 +19,7 @@ public sealed class Harness : IDisposable {
 	public readonly StringWriter Output = new StringWriter();
 	readonly string oldDirectory = Directory.GetCurrentDirectory();
 	readonly TextWriter oldOut = Console.Out;
+	StringBuilder launched;
 
 	public Harness (string webPlayerUrl = null, Action<string> prepare = null, bool toGameLevel = true) {
 		foreach (string file in Directory.GetFiles(GameFolder, "*", SearchOption.AllDirectories)) {
@@ -109,8 +110,6 @@ public sealed class Harness : IDisposable {
 		launched = output;
 		return process;
 	}
-
-	StringBuilder launched;
 
 	/// <summary>
 	/// Types show into the launched start until what it prints holds the text.

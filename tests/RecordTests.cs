@@ -34,7 +34,7 @@ public class RecordTests {
 			Assert.NotEmpty(h.Shown("\"Processing Video\""));
 			h.Until(() => h.Shown("\"YouTube Uploader\"").Length > 0);
 			Assert.Equal(shots, FrameCount(Path.Combine(h.Root, "ReplayVideo.mp4")));
-			Assert.Empty(Directory.GetFiles(screenshots).Where(f => f.EndsWith(".png") || f.EndsWith(".jpg")));
+			Assert.DoesNotContain(Directory.GetFiles(screenshots), f => f.EndsWith(".png") || f.EndsWith(".jpg"));
 			h.Click("\"Cancel\"");
 			h.Run(0.1f);
 			Assert.Empty(h.Shown("YouTube Uploader"));
