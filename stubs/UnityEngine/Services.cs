@@ -27,13 +27,19 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// Writes a PNG of the screen's size; it is blank, as there is no renderer.
+		/// Writes a PNG of the screen's size; it is blank, as there is no renderer, so it is encoded
+		/// once and the same bytes are written for every frame.
 		/// </summary>
 		public static void CaptureScreenshot (string fileName) {
-			using (FileStream file = File.Create(fileName)) {
-				new ImageWriter().WritePng(new byte[Screen.width * Screen.height * 3], Screen.width, Screen.height, StbImageWriteSharp.ColorComponents.RedGreenBlue, file);
+			if (blankScreen == null) {
+				MemoryStream png = new MemoryStream();
+				new ImageWriter().WritePng(new byte[Screen.width * Screen.height * 3], Screen.width, Screen.height, StbImageWriteSharp.ColorComponents.RedGreenBlue, png);
+				blankScreen = png.ToArray();
 			}
+			File.WriteAllBytes(fileName, blankScreen);
 		}
+
+		static byte[] blankScreen;
 
 		/// <summary>
 		/// Loads the level at the end of the current frame.
