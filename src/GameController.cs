@@ -156,6 +156,7 @@ public class GameController : MonoBehaviour {
 	Array commentaryTempArray;
 	
 	int commentaryIndex = 0;
+	bool commentaryRecord = false;
 	bool homerun = false;
 	
 	ScreenshotMovie screenshotMovie;
@@ -1266,6 +1267,7 @@ public class GameController : MonoBehaviour {
 						}
 						
 						commentaryIndex = 0;
+						commentaryRecord = false;
 						bBreak=true;
 					break;
 					
@@ -1317,6 +1319,7 @@ public class GameController : MonoBehaviour {
 						if(isBold) style = "*" + style;
 						
 						commentaryIndex = 0;
+						commentaryRecord = true;
 						bBreak = true;
 						break;
 						
@@ -1490,11 +1493,12 @@ public class GameController : MonoBehaviour {
 		ge.firstBaseMoveTo = firstBaseMoveTo;
 		ge.secondBaseMoveTo = secondBaseMoveTo;
 		ge.thirdBaseMoveTo = thirdBaseMoveTo;
-		// An event with text adds a commentary entry, and each event points at the newest one.
+		// An event with text adds a commentary entry, and each event points at the newest one. An
+		// event closed by a commentary record (heading, comment, final line) is a message row.
 		if(text.Length > 0)
 		{
 			string runners = ((firstBasePlayerName.Length > 0 ? "1B: " + firstBasePlayerName + "  " : string.Empty) + (secondBasePlayerName.Length > 0 ? "2B: " + secondBasePlayerName + "  " : string.Empty) + (thirdBasePlayerName.Length > 0 ? "3B: " + thirdBasePlayerName : string.Empty)).Trim();
-			if(playersName.Length > 0)
+			if(playersName.Length > 0 && !commentaryRecord)
 			{
 				commentaryTempArray.Add(new CommentaryText(inning.ToString(), playersName, diceRoll, text, runners, style, "CommentarySubheading"));
 			} else {

@@ -80,6 +80,8 @@ public class ScreenshotMovie : MonoBehaviour {
     /// </summary>
     public  System.Collections.IEnumerator  ConvertToJPG() {
         isRecording = false;
+        // Game time goes back to the real frame time once the capture stops.
+        Time.captureFramerate = 0;
 
         if (postProcessing)
             yield break;

@@ -106,6 +106,12 @@ public class PlaybackTests {
 			h.Click(1000, 400);
 			h.Run(1);
 			Assert.Equal(655, Harness.RectOf(h.Shown("Box(CommentaryBGClose)").Single()).x, 0);
+			// Headings, comments and the final line are wide message rows, with no batter.
+			h.Click(1320, 720);
+			h.Until(() => h.Controller.state == State.End);
+			string[] messages = h.Shown(",274,14 ").Select(c => c.Split('"')[1].Split(':')[0]).ToArray();
+			Assert.Equal(new[] { "FINAL", "*** BOTTOM OF THE 3RD", "*** TOP OF THE 3RD", "*** BOTTOM OF THE 2ND ***", "*** TOP OF THE 2ND ***", "Lakeside leads 2-0", "*** BOTTOM OF THE 1ST", "*** TOP OF THE 1ST" }, messages);
+			Assert.Equal("Mercer", h.Shown(",82,14 ").First().Split('"')[1]);
 		}
 	}
 

@@ -39,6 +39,13 @@ public class RecordTests {
 			h.Run(0.1f);
 			Assert.Empty(h.Shown("YouTube Uploader"));
 			Assert.NotEmpty(h.Shown("Group(ScoreboardBG)"));
+			// Play after a recording keeps the slider's pace of 1 s a play: at most one play in 0.7 s.
+			h.Click(675, 68);
+			h.Until(() => h.Controller.gameEvents[h.Controller.currentGameEventIndex].text == "*** TOP OF THE 2ND ***");
+			h.Click(1175, 720);
+			int index = h.Controller.currentGameEventIndex;
+			h.Run(0.7f);
+			Assert.InRange(h.Controller.currentGameEventIndex, index, index + 1);
 		}
 	}
 
