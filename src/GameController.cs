@@ -188,6 +188,8 @@ public class GameController : MonoBehaviour {
 		Debug.Log("EVLARIA2 - Starting up!");
 		if(Application.isWebPlayer)
 		{
+			// The game list waits behind the loading message until the index has arrived.
+			state = State.ReadingFiles;
 			string fullURL = Application.absoluteURL;
 			string remainder = Application.srcValue;
 			// The data URL is the page URL with the player file name removed, so the files must
@@ -1126,9 +1128,10 @@ public class GameController : MonoBehaviour {
 						h1 = int.Parse(splitByNum[splitByNum.Length-3]);
 						e1 = int.Parse(splitByNum[splitByNum.Length-2]);
 						
-						// The second team's totals are skipped only for the bottom of the first
-						// inning and are otherwise refreshed on every score line.
-						if(inning>1 || splitByNum[2]!="Bot")
+						// The second team's totals are skipped only for the top of the first
+						// inning, before that team has batted, and are otherwise refreshed on every
+						// score line.
+						if(inning>1 || splitByNum[2]!="Top")
 						{
 							r2 = int.Parse(splitByNum[splitByNum.Length-2]);
 							h2 = int.Parse(splitByNum[splitByNum.Length-1]);

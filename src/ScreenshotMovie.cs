@@ -75,15 +75,15 @@ public class ScreenshotMovie : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stops capture, then turns every PNG into a JPEG and starts encoding; a second call while
-    /// this runs returns at once.
+    /// Stops capture, then turns every PNG into a JPEG and starts encoding; a call with no recording
+    /// started, or a second call while this runs, returns at once.
     /// </summary>
     public  System.Collections.IEnumerator  ConvertToJPG() {
         isRecording = false;
         // Game time goes back to the real frame time once the capture stops.
         Time.captureFramerate = 0;
 
-        if (postProcessing)
+        if (postProcessing || !recordingStarted)
             yield break;
         
         postProcessing = true;
@@ -97,10 +97,13 @@ public class ScreenshotMovie : MonoBehaviour {
                 WWW  www  = new WWW("file://" + name);
                 yield return  www;
                 // A frame that cannot be read is skipped and leaves a gap in the numbering.
-                if (www.error != null)
+                if (www.error != null) {
+                    www.Dispose();
                     continue;
+                }
                 File.Delete(name);
                 www.LoadImageIntoTexture(texture);
+                www.Dispose();
                 JPGEncoder encoder   = new JPGEncoder(texture, 100f);
                 while (!encoder.isDone)
                     yield return null;
@@ -131,6 +134,7 @@ public class ScreenshotMovie : MonoBehaviour {
         // Polled once per frame so the game keeps running while the encoder works.
         while (!myProcess.HasExited)
             yield return null;
+        myProcess.Dispose();
         
         string[] fileEntries = Directory.GetFiles(Application.persistentDataPath);
         foreach(string fileName in fileEntries)

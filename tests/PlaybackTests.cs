@@ -39,6 +39,8 @@ public class PlaybackTests {
 			Assert.Equal(new[] { false, true, true, false }, new[] { events[9], events[10], events[11], events[12] }.Select(e => e.homerun));
 			// Each event points at its own commentary entry.
 			for (int i = 0; i < events.Length; i++) Assert.Equal(i, events[i].commentaryIndex);
+			// The home team's totals count from its first score line, in the bottom of the 1st.
+			Assert.Equal(new[] { 2, 1 }, new[] { events[11].r2, events[11].h2 });
 			Assert.Equal(new[] { 2, 1, 1 }, events[48].scoreArray2);
 			Assert.Equal(new[] { 0, 2, 1 }, events[48].scoreArray1);
 			Assert.Equal(new[] { 1, 1 }, new[] { events[48].teamAPitcherIndex, events[48].teamBPitcherIndex });

@@ -152,7 +152,7 @@ namespace UnityEngine {
 	/// headers. The WWW_REDIRECT setting ("from=to" pairs split by spaces) sends a URL that starts with
 	/// a from to its to instead.
 	/// </summary>
-	public class WWW {
+	public class WWW : IDisposable {
 		static HttpClient client = new HttpClient();
 		byte[] bytes = new byte[0];
 		Task task;
@@ -224,6 +224,13 @@ namespace UnityEngine {
 			for (int y = 0; y < image.Height; y++) {
 				System.Array.Copy(image.Data, y * row, t.pixels, (image.Height - 1 - y) * row, row);
 			}
+		}
+
+		/// <summary>
+		/// Lets go of the downloaded bytes.
+		/// </summary>
+		public void Dispose () {
+			bytes = new byte[0];
 		}
 	}
 }
