@@ -202,15 +202,15 @@ public class GameController : MonoBehaviour {
 			string url = serverDataURL + "index.txt";		
 			Debug.Log ("Index URL:" + url);
 			
-			var www2 = new WWW(url);
-			yield return www2;
-			if (www2.error == null) 
+			var www = new WWW(url);
+			yield return www;
+			if (www.error == null) 
 			{
-				Debug.Log ("Index data:" + www2.text);
-				boxFiles = www2.text.Split('\n');
+				Debug.Log ("Index data:" + www.text);
+				boxFiles = www.text.Split('\n');
 			} else {
 				state = State.Error;
-				errorCode = "Error Code D01 - Problem loading BOX index file\n" + www2.error;
+				errorCode = "Error Code D01 - Problem loading BOX index file\n" + www.error;
 				yield break;
 			}			
 		} else {
@@ -496,17 +496,17 @@ public class GameController : MonoBehaviour {
 		commentaryScrollPosition = GUILayout.BeginScrollView(commentaryScrollPosition, false, true, GUILayout.Width(313), GUILayout.Height(530));
 		GUILayout.BeginVertical();
 		
-		int ar2;
+		int newestEntry;
 		if(state!=State.End)
 		{
 			// Shows commentary up to the displayed event, newest first; clamping keeps the index
 			// inside commentaryText.
-			ar2 = Mathf.Clamp(gameEvents[commentaryGameEventIndex].commentaryIndex, 0, commentaryText.Length-1);
+			newestEntry = Mathf.Clamp(gameEvents[commentaryGameEventIndex].commentaryIndex, 0, commentaryText.Length-1);
 		} else {
-			ar2 = commentaryText.Length-1;
+			newestEntry = commentaryText.Length-1;
 		}
 		
-		for(int i=ar2;i>=0;i--)
+		for(int i=newestEntry;i>=0;i--)
 		{
 			GUILayout.BeginHorizontal();
 				GUILayout.Label(commentaryText[i].inning, commentaryText[i].style,GUILayout.Width(23), GUILayout.Height(14));
@@ -568,7 +568,7 @@ public class GameController : MonoBehaviour {
 		
 		if(gameEvents[commentaryGameEventIndex].inning > 10)
 		{
-			int stupid = 0;
+			int column = 0;
 			for(i=0+offset*10;i<inning;i++)
 			{
 				if(gameEvents[commentaryGameEventIndex].scoreArray1.Length>i) 
@@ -576,16 +576,16 @@ public class GameController : MonoBehaviour {
 					// A trailing zero for the half inning now being played is hidden, unless this
 					// is the last event of the game.
 					if(i!= (gameEvents[commentaryGameEventIndex].scoreArray1.Length - 1) || gameEvents[commentaryGameEventIndex].scoreArray1[i].ToString()!="0" || gameEvents[commentaryGameEventIndex].inningTop!=useFirstArray || (gameEvents.Length - 1)==commentaryGameEventIndex)
-					GUI.Label(new Rect(Screen.width*(0.47f + 0.023f * stupid), Screen.height*0.069f, 30, 30), gameEvents[commentaryGameEventIndex].scoreArray1[i].ToString(), "Scoreboard");
+					GUI.Label(new Rect(Screen.width*(0.47f + 0.023f * column), Screen.height*0.069f, 30, 30), gameEvents[commentaryGameEventIndex].scoreArray1[i].ToString(), "Scoreboard");
 				}
 				
 				if(gameEvents[commentaryGameEventIndex].scoreArray2.Length>i) 
 				{
 					if(i!= (gameEvents[commentaryGameEventIndex].scoreArray2.Length - 1) || gameEvents[commentaryGameEventIndex].scoreArray2[i].ToString()!="0" || gameEvents[commentaryGameEventIndex].inningTop!=false || (gameEvents.Length - 1)==commentaryGameEventIndex)
-						GUI.Label(new Rect(Screen.width*(0.47f + 0.023f * stupid), Screen.height*0.099f, 30, 30), gameEvents[commentaryGameEventIndex].scoreArray2[i].ToString(), "Scoreboard");
+						GUI.Label(new Rect(Screen.width*(0.47f + 0.023f * column), Screen.height*0.099f, 30, 30), gameEvents[commentaryGameEventIndex].scoreArray2[i].ToString(), "Scoreboard");
 				}
 				
-				stupid++;
+				column++;
 			}
 		} else {
 			for(i=0;i<inning;i++)
@@ -1077,14 +1077,14 @@ public class GameController : MonoBehaviour {
 				// closes, so the loop moves on to the next line, stopping at the last one.
 				string[] splitByNum = splitPAC[i].Split('#');
 				
-				int iTemp = -1;
+				int recordType = -1;
 				// The record type is the second '#' field; a line with no '#' gets -1 and falls to
 				// the default branch. A non-numeric second field makes int.Parse throw and stops
 				// parsing.
-				if(splitByNum.Length > 1) iTemp = int.Parse(splitByNum[1]);
+				if(splitByNum.Length > 1) recordType = int.Parse(splitByNum[1]);
 				
-				string sTemp;
-				switch(iTemp)
+				string inningText;
+				switch(recordType)
 				{
 					// Type 11 is the game heading: the title is field 0, team A field 2 and team B
 					// field 3, and the heading reads "title A v B".
@@ -1118,11 +1118,11 @@ public class GameController : MonoBehaviour {
 							scoreArray2 = scoreArray;
 						}
 						
-						sTemp = splitByNum[0];
+						inningText = splitByNum[0];
 						// The inning number is field 0 with the half label ("Top" or "Bot")
 						// removed, so "3Top" becomes 3.
-						sTemp = sTemp.Replace(splitByNum[2], string.Empty);
-						inning = int.Parse(sTemp);
+						inningText = inningText.Replace(splitByNum[2], string.Empty);
+						inning = int.Parse(inningText);
 						
 						r1 = int.Parse(splitByNum[splitByNum.Length-4]);
 						h1 = int.Parse(splitByNum[splitByNum.Length-3]);
@@ -1141,13 +1141,13 @@ public class GameController : MonoBehaviour {
 					case 23:
 						if(inningTop)
 						{
-							sTemp = splitByNum[0];
-							sTemp = sTemp.Replace("Top", string.Empty);
-							inning = int.Parse(sTemp);
+							inningText = splitByNum[0];
+							inningText = inningText.Replace("Top", string.Empty);
+							inning = int.Parse(inningText);
 						} else {
-							sTemp = splitByNum[0];
-							sTemp = sTemp.Replace("Bot", string.Empty);
-							inning = int.Parse(sTemp);
+							inningText = splitByNum[0];
+							inningText = inningText.Replace("Bot", string.Empty);
+							inning = int.Parse(inningText);
 						}
 						break;
 					case 13:
@@ -1673,7 +1673,7 @@ public class GameController : MonoBehaviour {
 		foreach(GameObject go in playerCache)
 			if(go.active) Remove(go);
 		
-		Vector3[] temparray; 
+		Vector3[] route; 
 		
 		//Create the moving players
 		
@@ -1684,40 +1684,40 @@ public class GameController : MonoBehaviour {
 		
 			if(gameEvents[currentGameEventIndex].homeBaseMoveTo==1)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 							plates[0].position
 							};
 				
 				// Every move is given a fifth of the playback delay; the number of plates in the
 				// path changes the route, not this time.
-				batter.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				batter.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 				
 			} else if(gameEvents[currentGameEventIndex].homeBaseMoveTo==2)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 								plates[0].position,
 								plates[1].position
 							};
 									
 				
-				batter.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				batter.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 			} else if(gameEvents[currentGameEventIndex].homeBaseMoveTo==3)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 								plates[0].position,
 								plates[1].position,
 								plates[2].position
 							};
-				batter.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				batter.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 			} else if(gameEvents[currentGameEventIndex].homeBaseMoveTo==4)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 								plates[0].position,
 								plates[1].position,
 								plates[2].position,
 								plates[3].position,
 							};
-				batter.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				batter.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 			}
 		}
 		
@@ -1729,29 +1729,29 @@ public class GameController : MonoBehaviour {
 			
 			if(gameEvents[currentGameEventIndex].firstBaseMoveTo==2)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 							plates[1].position
 							};
 				
-				runner1.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				runner1.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 				
 			} else if(gameEvents[currentGameEventIndex].firstBaseMoveTo==3)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 								plates[1].position,
 								plates[2].position
 							};
 									
 				
-				runner1.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				runner1.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 			} else if(gameEvents[currentGameEventIndex].firstBaseMoveTo==4)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 								plates[1].position,
 								plates[2].position,
 								plates[3].position
 							};
-				runner1.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				runner1.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 			}
 		}
 		
@@ -1762,21 +1762,21 @@ public class GameController : MonoBehaviour {
 			
 			if(gameEvents[currentGameEventIndex].secondBaseMoveTo==3)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 							plates[2].position
 							};
 				
-				runner2.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				runner2.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 				
 			} else if(gameEvents[currentGameEventIndex].secondBaseMoveTo==4)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 								plates[2].position,
 								plates[3].position
 							};
 									
 				
-				runner2.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				runner2.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 			}
 		}
 			
@@ -1787,11 +1787,11 @@ public class GameController : MonoBehaviour {
 			
 			if(gameEvents[currentGameEventIndex].thirdBaseMoveTo==4)
 			{
-				temparray = new Vector3[]{
+				route = new Vector3[]{
 							plates[3].position
 							};
 				
-				runner3.SendMessage("MoveTo", new PlayerMovement(temparray, this.playbackDelay/5));
+				runner3.SendMessage("MoveTo", new PlayerMovement(route, this.playbackDelay/5));
 				
 			}
 		}
