@@ -45,9 +45,8 @@ public class AdvertsController : MonoBehaviour {
 			yield break;
 		}
 
-		string[] data = null;
 		// Only the first character of separatorCharacter is used; an empty string throws here.
-		data = file.text.Split(new char[]{ separatorCharacter[0] });
+		string[] data = file.text.Split(new char[]{ separatorCharacter[0] });
 		// Fields alternate text then link, so 3 ads need at least 6 fields; fewer leaves every
 		// advert unchanged.
 		if (data.Length < ads.Length * 2) {

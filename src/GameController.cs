@@ -463,7 +463,7 @@ public class GameController : MonoBehaviour {
 		
 		// The advert tooltip follows the mouse, clamped so it stays on screen; GUI y runs
 		// downward, so the mouse y is flipped.
-		if(!!lastAdvert) GUI.Box(new Rect{x=Mathf.Clamp(Input.mousePosition.x - 100, 0, Screen.width-100), y=Mathf.Clamp((Screen.height-Input.mousePosition.y) - 50, 0, Screen.height - 50), width=200, height=50}, lastAdvert.text, "AdvertBox");
+		if(lastAdvert) GUI.Box(new Rect(Mathf.Clamp(Input.mousePosition.x - 100, 0, Screen.width-100), Mathf.Clamp((Screen.height-Input.mousePosition.y) - 50, 0, Screen.height - 50), 200, 50), lastAdvert.text, "AdvertBox");
 	}
 	public virtual void DisplayComentaryTab()
 	{
@@ -569,7 +569,7 @@ public class GameController : MonoBehaviour {
 		if(gameEvents[commentaryGameEventIndex].inning > 10)
 		{
 			int column = 0;
-			for(i=0+offset*10;i<inning;i++)
+			for(i=offset*10;i<inning;i++)
 			{
 				if(gameEvents[commentaryGameEventIndex].scoreArray1.Length>i) 
 				{
@@ -765,7 +765,7 @@ public class GameController : MonoBehaviour {
 		GUI.Label(new Rect(Screen.width*0.1f+20, 95, Screen.width*.8f, Screen.height*.8f), "Username");
 		username = GUI.TextField(new Rect(Screen.width*0.1f+200, 95, Screen.width*.55f, 40), username);
 		GUI.Label(new Rect(Screen.width*0.1f+20, 140, Screen.width*.8f, Screen.height*.8f), "Password");
-		password = GUI.PasswordField(new Rect(Screen.width*0.1f+200, 140, Screen.width*.55f, 40), password, "*"[0]);
+		password = GUI.PasswordField(new Rect(Screen.width*0.1f+200, 140, Screen.width*.55f, 40), password, '*');
 		
 		GUI.Label(new Rect(Screen.width*0.1f+20, 205, Screen.width*.8f, Screen.height*.8f), "Title");
 		title = GUI.TextField(new Rect(Screen.width*0.1f+200, 205, Screen.width*.55f, 40), title);
@@ -901,8 +901,7 @@ public class GameController : MonoBehaviour {
 	/// </summary>
 	public virtual string EscapeURL(string s)
 	{
-		string result = null;
-		result = s.Replace("&","&amp;");
+		string result = s.Replace("&","&amp;");
 		result = result.Replace("#","&#23;");
 		result = result.Replace("\"","&quot;");
 		result = result.Replace("'","&#39;");
@@ -927,8 +926,7 @@ public class GameController : MonoBehaviour {
 	
 	public virtual string UnEscapeURL(string s)
 	{
-		string result = null;
-		result = s.Replace("&quot;","\"");
+		string result = s.Replace("&quot;","\"");
 		result = result.Replace("&#39;","'");
 		return result;
 	}
@@ -1208,7 +1206,7 @@ public class GameController : MonoBehaviour {
 						isBold = false;
 						// The field five from the end marks a bold play when it is not blank; a
 						// value of "6" there sets the home run flag.
-						if(splitByNum[splitByNum.Length-5]!=" " && splitByNum[splitByNum.Length-5]!=" ") 
+						if(splitByNum[splitByNum.Length-5]!=" ") 
 						{
 							isBold = true;
 							if(splitByNum[splitByNum.Length-5]=="6") 
@@ -1262,7 +1260,7 @@ public class GameController : MonoBehaviour {
 						
 						// The batter is placed on the base in field 15 only on plays that are not
 						// bold.
-						if(splitByNum[splitByNum.Length-5]==" " || splitByNum[splitByNum.Length-5]==" ")
+						if(splitByNum[splitByNum.Length-5]==" ")
 						{
 							if(splitByNum[15]=="1") firstBasePlayerName = playersName;
 							if(splitByNum[15]=="2") secondBasePlayerName = playersName;
@@ -1290,7 +1288,7 @@ public class GameController : MonoBehaviour {
 						isBold = false;
 						// On these lines the bold marker is seven fields from the end, not five as
 						// in the batter records.
-						if(splitByNum[splitByNum.Length-7]==" " || splitByNum[splitByNum.Length-7]==" ")
+						if(splitByNum[splitByNum.Length-7]==" ")
 						{
 							if(splitByNum[21]=="-1" && commentaryIndex==0)
 							{
@@ -1586,13 +1584,13 @@ public class GameController : MonoBehaviour {
 			string sub = text.Replace("SUBSTITUTE PR- ", string.Empty);
 			if(!string.IsNullOrEmpty(ge.firstBasePlayerName))
 			{
-				if(ge.firstBasePlayerName.Length > 0) ge.firstBasePlayerName = sub;
+				ge.firstBasePlayerName = sub;
 			} else if(!string.IsNullOrEmpty(ge.secondBasePlayerName))
 			{
-				if(ge.secondBasePlayerName.Length > 0) ge.secondBasePlayerName = sub;
+				ge.secondBasePlayerName = sub;
 			} else if(!string.IsNullOrEmpty(ge.thirdBasePlayerName))
 			{
-				if(ge.thirdBasePlayerName.Length > 0) ge.thirdBasePlayerName = sub;
+				ge.thirdBasePlayerName = sub;
 			}
 		}
 		
@@ -1800,16 +1798,16 @@ public class GameController : MonoBehaviour {
 		// field until about three quarters of the delay has passed.
 		yield return new WaitForSeconds(this.playbackDelay/100);
 			
-			if(gameEvents[currentGameEventIndex].firstBaseMoveTo==0 && !!runner1) Remove(runner1);
-			if(gameEvents[currentGameEventIndex].secondBaseMoveTo==0 && !!runner2) Remove(runner2);
-			if(gameEvents[currentGameEventIndex].thirdBaseMoveTo==0 && !!runner3) Remove(runner3);
+			if(gameEvents[currentGameEventIndex].firstBaseMoveTo==0 && runner1) Remove(runner1);
+			if(gameEvents[currentGameEventIndex].secondBaseMoveTo==0 && runner2) Remove(runner2);
+			if(gameEvents[currentGameEventIndex].thirdBaseMoveTo==0 && runner3) Remove(runner3);
 		
 		yield return new WaitForSeconds(this.playbackDelay/2);
 		// The commentary and scoreboard catch up only halfway through the play, which is why
 		// InGameDisplay shows the batter's name alone at first.
 		commentaryGameEventIndex = currentGameEventIndex;
 		yield return new WaitForSeconds(this.playbackDelay/4);
-			if(gameEvents[currentGameEventIndex].homeBaseMoveTo==0 && !!batter) Remove(batter);
+			if(gameEvents[currentGameEventIndex].homeBaseMoveTo==0 && batter) Remove(batter);
 	}
 	
 	/// <summary>

@@ -112,7 +112,7 @@ public class ScreenshotMovie : MonoBehaviour {
                 File.WriteAllBytes(name, encoder.GetBytes());
                 // Clamped to at least 0.1 so the bar never drops below its starting value; e.g.
                 // frame 50 of shotCount 201 gives about 0.25.
-                progress = Mathf.Clamp((float)i/ (float)shotCount, 0.1f, 1);
+                progress = Mathf.Clamp((float)i/ shotCount, 0.1f, 1);
             }
             
             Destroy(texture);
@@ -124,10 +124,9 @@ public class ScreenshotMovie : MonoBehaviour {
     }
 
     public  System.Collections.IEnumerator  RenderVideo() {
-        System.Diagnostics.Process  myProcess  =  null;
         String program = Application.dataPath + "/../ffmpeg/bin/ffmpeg.exe";
         String arguments = "-r " + frameRate + " -i \"" + Application.persistentDataPath + "/%04d.jpg" + "\" \""+videoPath+"\"";
-        myProcess = new System.Diagnostics.Process( );
+        System.Diagnostics.Process  myProcess  = new System.Diagnostics.Process( );
         myProcess.StartInfo.FileName  = program;
         myProcess.StartInfo.Arguments  = arguments;
         myProcess.Start( );

@@ -59,9 +59,9 @@ public class YouTubeUploader : MonoBehaviour {
 
     // The reply holds one name=value pair per line; Auth and YouTubeUser are taken from it and any
     // other pair is ignored.
-    string[] split = response.Split("\n"[0]);
+    string[] split = response.Split('\n');
     foreach (string s in split) {
-        string[] nvsplit = s.Split("="[0]);
+        string[] nvsplit = s.Split('=');
         // A value that itself contains '=' splits into more than two parts and is not taken.
         if (nvsplit.Length == 2 && nvsplit[0] == "Auth")
             authCode = nvsplit[1];
